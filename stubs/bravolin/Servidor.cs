@@ -42,30 +42,16 @@ namespace bravolin
             ouvinte.Start();
         }
 
-        public void Para()
-        {
-            ouvinte.Close();
-        }
-
         /// <summary>
-        /// Answers one call at a time until Para is called.
+        /// Answers one call at a time, while the process runs.
         /// </summary>
         public void Atende()
         {
             while (true)
             {
-                HttpListenerContext contexto;
-                try
-                {
-                    contexto = ouvinte.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
+                HttpListenerContext contexto = ouvinte.GetContext();
                 string caminho = contexto.Request.Url.AbsolutePath;
                 string resposta;
-                contexto.Response.StatusCode = 200;
                 try
                 {
                     if (!caminho.EndsWith("/producao") && !caminho.EndsWith("/homologacao"))

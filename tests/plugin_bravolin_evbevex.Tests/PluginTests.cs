@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Xml;
 using System.Xml.Serialization;
@@ -13,7 +14,7 @@ namespace plugin_bravolin_evbevex.Tests
         const string Nacional = " xmlns=\"http://www.abrasf.org.br/nfse.xsd\"";
         static readonly string Ano = DateTime.Now.Year.ToString();
 
-        static string Envia(string url, System.Security.Cryptography.X509Certificates.X509Certificate2 certificado = null, BeltaroEnviarLoteRpsEnvio envio = null)
+        static string Envia(string url, X509Certificate2 certificado = null, BeltaroEnviarLoteRpsEnvio envio = null)
         {
             string resposta = "";
             Apoio.Plugin.BeltaroEnviarLoteRps(envio ?? Apoio.Exemplo<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps"), url, certificado, ref resposta);
