@@ -20,7 +20,7 @@ namespace bravolin
 
         private class Nota
         {
-            public string Cnpj, Numero, CodigoVerificacao, DataEmissao, Protocolo;
+            public string Cnpj, Rps, Numero, CodigoVerificacao, DataEmissao, Protocolo;
             public XmlElement InfRps;
             public bool Cancelada;
         }
@@ -114,8 +114,11 @@ namespace bravolin
             if (int.Parse(Valor(req, "QuantidadeRps")) != listaRps.Count)
                 return Mensagem("EnviarLoteRpsResposta", "E69", "Quantidade de RPS diferente da informada no lote.", "Informar em QuantidadeRps o número de RPS do lote.");
             foreach (XmlElement infRps in listaRps)
-                if (notas.Exists(n => n.Cnpj == cnpj && Rps(n.InfRps) == Rps(infRps)))
-                    return Mensagem("EnviarLoteRpsResposta", "E10", "RPS " + Rps(infRps) + " já informado.", "Enviar cada RPS uma única vez.");
+            {
+                string rps = Rps(infRps);
+                if (notas.Exists(n => n.Cnpj == cnpj && n.Rps == rps))
+                    return Mensagem("EnviarLoteRpsResposta", "E10", "RPS " + rps + " já informado.", "Enviar cada RPS uma única vez.");
+            }
 
             string protocolo = (++protocolos).ToString();
             string agora = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
@@ -124,6 +127,7 @@ namespace bravolin
                 notas.Add(new Nota
                 {
                     Cnpj = cnpj,
+                    Rps = Rps(infRps),
                     Numero = DateTime.Now.Year + (++sequencia).ToString("D8"),
                     CodigoVerificacao = Guid.NewGuid().ToString("N").Substring(0, 9).ToUpper(),
                     DataEmissao = agora,
@@ -136,7 +140,8 @@ namespace bravolin
 
         private string ConsultarLoteRps(XmlDocument req)
         {
-            List<Nota> lote = notas.FindAll(n => n.Protocolo == Valor(req, "Protocolo") && n.Cnpj == Valor(req, "Cnpj"));
+            string protocolo = Valor(req, "Protocolo"), cnpj = Valor(req, "Cnpj");
+            List<Nota> lote = notas.FindAll(n => n.Protocolo == protocolo && n.Cnpj == cnpj);
             if (lote.Count == 0)
                 return Mensagem("ConsultarLoteRpsResposta", "E86", "Número do protocolo de recebimento do lote inexistente.", "Informar o protocolo recebido no envio do lote.");
             return Resposta("ConsultarLoteRpsResposta", w =>
@@ -150,9 +155,10 @@ namespace bravolin
 
         private string ConsultarNfsePorRps(XmlDocument req)
         {
-            Nota nota = notas.Find(n => n.Cnpj == Valor(req, "Cnpj") && Rps(n.InfRps) == Rps(req));
+            string cnpj = Valor(req, "Cnpj"), rps = Rps(req);
+            Nota nota = notas.Find(n => n.Cnpj == cnpj && n.Rps == rps);
             if (nota == null)
-                return Mensagem("ConsultarNfseRpsResposta", "E92", "RPS " + Rps(req) + " não convertido em NFS-e.", "Consultar o RPS de um lote já processado.");
+                return Mensagem("ConsultarNfseRpsResposta", "E92", "RPS " + rps + " não convertido em NFS-e.", "Consultar o RPS de um lote já processado.");
             return Resposta("ConsultarNfseRpsResposta", w => CompNfse(w, nota));
         }
 
@@ -161,9 +167,10 @@ namespace bravolin
             if (!AssinaturaValida(req))
                 return Mensagem("CancelarNfseResposta", "E01", "Assinatura do pedido de cancelamento inválida.", "Assinar o pedido com o certificado do prestador.");
 
-            Nota nota = notas.Find(n => n.Numero == Valor(req, "Numero") && n.Cnpj == Valor(req, "Cnpj") && !n.Cancelada);
+            string numero = Valor(req, "Numero"), cnpj = Valor(req, "Cnpj");
+            Nota nota = notas.Find(n => n.Numero == numero && n.Cnpj == cnpj && !n.Cancelada);
             if (nota == null)
-                return Mensagem("CancelarNfseResposta", "E79", "NFS-e " + Valor(req, "Numero") + " inexistente ou já cancelada.", "Informar o número de uma NFS-e ativa do prestador.");
+                return Mensagem("CancelarNfseResposta", "E79", "NFS-e " + numero + " inexistente ou já cancelada.", "Informar o número de uma NFS-e ativa do prestador.");
 
             nota.Cancelada = true;
             return Resposta("CancelarNfseResposta", w =>
