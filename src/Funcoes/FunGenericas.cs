@@ -318,7 +318,7 @@ namespace Funcoes
             if (comp.Length < 12) comp += "T00:00:00";
 
             string Competencia = comp;
-            if (IncentivoFiscal != null && IncentivoFiscal.Count > 0) IncentivoFiscal = doc.GetElementsByTagName("IncentivoFiscal", "*");
+            if (IncentivoFiscal == null) IncentivoFiscal = doc.SelectNodes("//*[local-name()='IncentivoFiscal' or local-name()='IncentivadorCultural']");
 
             string CompNfse = "<CompNfse>"
                         + "<Nfse>"
@@ -335,8 +335,9 @@ namespace Funcoes
             if (Optante != null && Optante.Count > 0)
                 CompNfse += "<OptanteSimplesNacional>" + Optante[0].InnerText + "</OptanteSimplesNacional>";
 
-            // IncentivoFiscal always gets the value of Status, never the value from the reply.
-            CompNfse += "<IncentivoFiscal>" + Status + "</IncentivoFiscal>";
+            // IncentivoFiscal takes the reply's IncentivoFiscal, or the city's IncentivadorCultural;
+            // with neither, the value of Status.
+            CompNfse += "<IncentivoFiscal>" + (IncentivoFiscal.Count > 0 ? IncentivoFiscal[0].InnerText : Status) + "</IncentivoFiscal>";
 
             CompNfse += "</InfDeclaracaoPrestacaoServico></DeclaracaoPrestacaoServico></InfNfse></Nfse></CompNfse>";
             return CompNfse;

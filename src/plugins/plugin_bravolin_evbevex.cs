@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using nfsetipos;
@@ -10,6 +11,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Xml;
 using System.Net.Security;
+using System.Security;
 
 namespace plugins
 {
@@ -50,17 +52,18 @@ namespace plugins
             // already present, the text is left unchanged.
             xmlString = xmlString.Replace(@"<?xml version=""1.0""?>", @"<?xml version=""1.0"" encoding=""utf-8""?>");
             // This matches only the exact namespace block XmlSerializer writes on the root, in
-            // this order. It swaps the declared namespace for the one the city service expects. If
-            // the serializer's output changes, the text is left unchanged.
+            // either order (Mono writes xsd before xsi). It swaps the declared namespace for the
+            // one the city service expects.
             xmlString = xmlString.Replace(@" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns=""http:/www.abrasf.org.br/nfse.xsd""", @" xmlns=""http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd""");
-            // These replacements are plain text, case-sensitive and apply to every match. "Id"
-            // becomes "id" wherever it appears, in element names, attribute names and text values
-            // alike. The versao attributes set during conversion are dropped again here.
-            xmlString = xmlString.Replace(@"Id", @"id").Replace(@" versao=""1.00""", @"").Replace(@" versao=""2.00""", @"");
-            xmlString = xmlString.Replace(@"identificacaoRps", @"IdentificacaoRps").Replace(@"identificacaoTomador", @"IdentificacaoTomador");
-            // This strips the "lote:" and "rps:" prefixes anywhere in the text so the elements
-            // come out unprefixed.
-            xmlString = xmlString.Replace(@"lote:", @"").Replace(@"rps:", @"");
+            xmlString = xmlString.Replace(@" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns=""http:/www.abrasf.org.br/nfse.xsd""", @" xmlns=""http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd""");
+            // These replacements are plain text and case-sensitive, and apply only inside the tags,
+            // never to the note's text values. "Id" becomes "id" in element names, attribute names
+            // and attribute values. The versao attributes set during conversion are dropped again here.
+            xmlString = Regex.Replace(xmlString, "<[^>]*>", m => m.Value.Replace(@"Id", @"id").Replace(@" versao=""1.00""", @"").Replace(@" versao=""2.00""", @""));
+            xmlString = Regex.Replace(xmlString, "<[^>]*>", m => m.Value.Replace(@"identificacaoRps", @"IdentificacaoRps").Replace(@"identificacaoTomador", @"IdentificacaoTomador"));
+            // This strips the "lote:" and "rps:" prefixes inside the tags, such as those of the id
+            // values.
+            xmlString = Regex.Replace(xmlString, "<[^>]*>", m => m.Value.Replace(@"lote:", @"").Replace(@"rps:", @""));
 
             // Assina a string xml
             XmlDocument xmlDoc = new XmlDocument();
@@ -138,7 +141,7 @@ namespace plugins
                 // and the catch builds the E99 reply.
                 if (listaCodErro != null && listaCodErro.Count > 0)
                 {
-                    resposta = @"<EnviarLoteRpsResposta xmlns=""http://www.abrasf.org.br/nfse.xsd""><ListaMensagemRetorno><MensagemRetorno><Codigo>" + listaCodErro[0].InnerText + "</Codigo><Mensagem>" + listaMsgErro[0].InnerText + "</Mensagem><Correcao></Correcao></MensagemRetorno></ListaMensagemRetorno></EnviarLoteRpsResposta>";
+                    resposta = @"<EnviarLoteRpsResposta xmlns=""http://www.abrasf.org.br/nfse.xsd""><ListaMensagemRetorno><MensagemRetorno><Codigo>" + SecurityElement.Escape(listaCodErro[0].InnerText) + "</Codigo><Mensagem>" + SecurityElement.Escape(listaMsgErro[0].InnerText) + "</Mensagem><Correcao></Correcao></MensagemRetorno></ListaMensagemRetorno></EnviarLoteRpsResposta>";
                 }
                 else
                     if (listaMensagemRetorno != null && listaMensagemRetorno.Count > 0 && (listaProtocolo == null || listaProtocolo.Count == 0))
@@ -151,7 +154,7 @@ namespace plugins
                             // This assumes each MensagemRetorno has Codigo, Mensagem and Correcao
                             // as its first three children, in that order. With fewer children,
                             // Item returns null, the access throws, and the catch produces E99.
-                            strFinal += "<MensagemRetorno><Codigo>" + nodeMsg.ChildNodes.Item(0).InnerText + "</Codigo><Mensagem>" + nodeMsg.ChildNodes.Item(1).InnerText + "</Mensagem><Correcao>" + nodeMsg.ChildNodes.Item(2).InnerText + "</Correcao></MensagemRetorno>";
+                            strFinal += "<MensagemRetorno><Codigo>" + SecurityElement.Escape(nodeMsg.ChildNodes.Item(0).InnerText) + "</Codigo><Mensagem>" + SecurityElement.Escape(nodeMsg.ChildNodes.Item(1).InnerText) + "</Mensagem><Correcao>" + SecurityElement.Escape(nodeMsg.ChildNodes.Item(2).InnerText) + "</Correcao></MensagemRetorno>";
                         }
                         resposta = @"<EnviarLoteRpsResposta xmlns=""http://www.abrasf.org.br/nfse.xsd""><ListaMensagemRetorno>" + strFinal + "</ListaMensagemRetorno></EnviarLoteRpsResposta>";
                     }
@@ -251,7 +254,7 @@ namespace plugins
                     strFinal = "";
                     foreach (XmlNode nodeMsg in listaMensagemRetorno)
                     {
-                        strFinal += "<MensagemRetorno><Codigo>" + nodeMsg.ChildNodes.Item(0).InnerText + "</Codigo><Mensagem>" + nodeMsg.ChildNodes.Item(1).InnerText + "</Mensagem><Correcao>" + nodeMsg.ChildNodes.Item(2).InnerText + "</Correcao></MensagemRetorno>";
+                        strFinal += "<MensagemRetorno><Codigo>" + SecurityElement.Escape(nodeMsg.ChildNodes.Item(0).InnerText) + "</Codigo><Mensagem>" + SecurityElement.Escape(nodeMsg.ChildNodes.Item(1).InnerText) + "</Mensagem><Correcao>" + SecurityElement.Escape(nodeMsg.ChildNodes.Item(2).InnerText) + "</Correcao></MensagemRetorno>";
                     }
 
                     resposta = @"<ConsultarLoteRpsResposta xmlns=""http://www.abrasf.org.br/nfse.xsd""><Situacao>3</Situacao><ListaMensagemRetorno>" + strFinal + "</ListaMensagemRetorno></ConsultarLoteRpsResposta>";
@@ -340,7 +343,7 @@ namespace plugins
                     strFinal = "";
                     foreach (XmlNode nodeMsg in listaMensagemRetorno)
                     {
-                        strFinal += "<MensagemRetorno><Codigo>" + nodeMsg.ChildNodes.Item(0).InnerText + "</Codigo><Mensagem>" + nodeMsg.ChildNodes.Item(1).InnerText + "</Mensagem><Correcao>" + nodeMsg.ChildNodes.Item(2).InnerText + "</Correcao></MensagemRetorno>";
+                        strFinal += "<MensagemRetorno><Codigo>" + SecurityElement.Escape(nodeMsg.ChildNodes.Item(0).InnerText) + "</Codigo><Mensagem>" + SecurityElement.Escape(nodeMsg.ChildNodes.Item(1).InnerText) + "</Mensagem><Correcao>" + SecurityElement.Escape(nodeMsg.ChildNodes.Item(2).InnerText) + "</Correcao></MensagemRetorno>";
                     }
 
                     resposta = @"<ConsultarNfseRpsResposta xmlns=""http://www.abrasf.org.br/nfse.xsd""><ListaMensagemRetorno>" + strFinal + "</ListaMensagemRetorno></ConsultarNfseRpsResposta>";

@@ -63,6 +63,7 @@ namespace plugin_bravolin_evbevex.Tests
             BeltaroEnviarLoteRpsEnvio envio = Apoio.Exemplo<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps");
             envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.Servico.ExigibilidadeISS = 5;
             envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[1].InfDeclaracaoPrestacaoServico.Servico.CodigoMunicipio = 4305108;
+            envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[1].InfDeclaracaoPrestacaoServico.Servico.Discriminacao = "Idade do rps: e do lote: Id";
             Apoio.Ouvinte cidade = new Apoio.Ouvinte("<x/>");
             Envia(cidade.Url, Apoio.Certificado(), envio);
 
@@ -82,6 +83,8 @@ namespace plugin_bravolin_evbevex.Tests
             Assert.Null(valor(1, "ValorIssRetido"));
             Assert.Equal("871.00", valor(0, "ValorLiquidoNfse"));
             Assert.Equal("200.00", valor(1, "ValorLiquidoNfse"));
+            Assert.Equal("Idade do rps: e do lote: Id", valor(1, "Discriminacao"));
+            Assert.Equal("http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd", lote.DocumentElement.NamespaceURI);
 
             XmlElement assinatura = (XmlElement)lote.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0];
             Assert.Equal("LoteRps", assinatura.PreviousSibling.LocalName);
@@ -110,10 +113,13 @@ namespace plugin_bravolin_evbevex.Tests
         public void ConsultarLoteRpsDevolveAsNotas()
         {
             string url = Apoio.Servico();
-            Envia(url);
+            BeltaroEnviarLoteRpsEnvio envio = Apoio.Exemplo<BeltaroEnviarLoteRpsEnvio>("EnviarLoteRps");
+            envio.EnviarLoteRpsEnvio.LoteRps.ListaRps[0].InfDeclaracaoPrestacaoServico.IncentivoFiscal = 1;
+            Envia(url, null, envio);
             string resposta = ConsultaLote(url);
             Assert.StartsWith("<?xml version=\"1.0\" encoding=\"UTF-8\"?><ConsultarLoteRpsResposta" + Nacional + "><Situacao>4</Situacao><ListaNfse><CompNfse><Nfse><InfNfse><Numero>" + Ano + "00000001</Numero>", resposta);
             Assert.Contains("<IdentificacaoRps><Numero>1</Numero><Serie>A</Serie><Tipo>1</Tipo></IdentificacaoRps>", resposta);
+            Assert.Contains("<IncentivoFiscal>1</IncentivoFiscal>", resposta);
         }
 
         [Fact]
