@@ -59,11 +59,11 @@ namespace plugins
             // These replacements are plain text and case-sensitive, and apply only inside the tags,
             // never to the note's text values. "Id" becomes "id" in element names, attribute names
             // and attribute values. The versao attributes set during conversion are dropped again here.
-            xmlString = Regex.Replace(xmlString, "<[^>]*>", m => m.Value.Replace(@"Id", @"id").Replace(@" versao=""1.00""", @"").Replace(@" versao=""2.00""", @""));
-            xmlString = Regex.Replace(xmlString, "<[^>]*>", m => m.Value.Replace(@"identificacaoRps", @"IdentificacaoRps").Replace(@"identificacaoTomador", @"IdentificacaoTomador"));
-            // This strips the "lote:" and "rps:" prefixes inside the tags, such as those of the id
-            // values.
-            xmlString = Regex.Replace(xmlString, "<[^>]*>", m => m.Value.Replace(@"lote:", @"").Replace(@"rps:", @""));
+            xmlString = Regex.Replace(xmlString, "<[^>]*>", m => m.Value.Replace(@"Id", @"id").Replace(@" versao=""1.00""", @"").Replace(@" versao=""2.00""", @"")
+                .Replace(@"identificacaoRps", @"IdentificacaoRps").Replace(@"identificacaoTomador", @"IdentificacaoTomador")
+                // This strips the "lote:" and "rps:" prefixes inside the tags, such as those of
+                // the id values.
+                .Replace(@"lote:", @"").Replace(@"rps:", @""));
 
             // Assina a string xml
             XmlDocument xmlDoc = new XmlDocument();
