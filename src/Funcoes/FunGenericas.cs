@@ -203,9 +203,6 @@ namespace Funcoes
             XmlNodeList IdentificacaoRps = doc.GetElementsByTagName("IdentificacaoRps");
             XmlNodeList InfDeclaracaoPrestacaoDados = doc.GetElementsByTagName("InfDeclaracaoPrestacaoServico");
             XmlNodeList DataEmissaoRps = doc.GetElementsByTagName("DataEmissaoRps");
-            XmlNodeList ECompetencia = doc.GetElementsByTagName("Competencia", "*");
-            XmlNodeList Optante = doc.GetElementsByTagName("OptanteSimplesNacional", "*");
-            XmlNodeList IncentivoFiscal = null;
 
             // Reads the children by position, so the reply must list Numero, Serie and Tipo in
             // that order.
@@ -224,19 +221,15 @@ namespace Funcoes
             {
                 if (DataEmissaoRps != null && DataEmissaoRps.Count > 0)
                 {
-                    dtEmissaoRps = DataEmissaoRps[0].InnerText; ;
+                    dtEmissaoRps = DataEmissaoRps[0].InnerText;
                 }
             }
             // A date-only value such as "2014-03-05" (10 characters) becomes a full datetime by
             // adding midnight. An empty value becomes just "T00:00:00".
             if (dtEmissaoRps.Length < 12) dtEmissaoRps += "T00:00:00";
 
-            string Status = "2";
-
             XmlNodeList DataEmissao = doc.GetElementsByTagName("DataEmissao", "*");
             XmlNodeList CodigoVerificacao = doc.GetElementsByTagName("CodigoVerificacao", "*");
-
-            if (IncentivoFiscal != null && IncentivoFiscal.Count > 0) IncentivoFiscal = doc.GetElementsByTagName("IncentivoFiscal", "*");
 
             string CompNfse = "<CompNfse>"
                         + "<Nfse>"
@@ -293,7 +286,7 @@ namespace Funcoes
             {
                 if (DataEmissaoRps != null && DataEmissaoRps.Count > 0)
                 {
-                    dtEmissaoRps = DataEmissaoRps[0].InnerText; ;
+                    dtEmissaoRps = DataEmissaoRps[0].InnerText;
                 }
             }
             if (dtEmissaoRps.Length < 12) dtEmissaoRps += "T00:00:00";
@@ -317,8 +310,7 @@ namespace Funcoes
 
             if (comp.Length < 12) comp += "T00:00:00";
 
-            string Competencia = comp;
-            if (IncentivoFiscal == null) IncentivoFiscal = doc.SelectNodes("//*[local-name()='IncentivoFiscal' or local-name()='IncentivadorCultural']");
+            IncentivoFiscal = doc.SelectNodes("//*[local-name()='IncentivoFiscal' or local-name()='IncentivadorCultural']");
 
             string CompNfse = "<CompNfse>"
                         + "<Nfse>"
@@ -329,7 +321,7 @@ namespace Funcoes
                         + "<DeclaracaoPrestacaoServico><InfDeclaracaoPrestacaoServico><Rps><IdentificacaoRps><Numero>" + IdentificacaoRpsNumero + "</Numero><Serie>" + IdentificacaoRpsSerie + "</Serie><Tipo>" + IdentificacaoRpsTipo + "</Tipo></IdentificacaoRps>"
                         + "<DataEmissao>" + dtEmissaoRps + "</DataEmissao> "
                         + "<Status>" + 1 + "</Status></Rps>"
-                        + "<Competencia>" + Competencia + "</Competencia>";
+                        + "<Competencia>" + comp + "</Competencia>";
 
 
             if (Optante != null && Optante.Count > 0)
