@@ -341,11 +341,11 @@ namespace Funcoes
         /// </summary>
         public static String retornaNumeroNfse(String numeroNfse)
         {
-            Int32 iTmpNumRPS = 0;
+            Int32 iTmpNumNfse = 0;
             if (numeroNfse.Trim().Length > 11) numeroNfse = Int64.Parse(numeroNfse.Substring(4)).ToString();
             if (numeroNfse != null && numeroNfse != "")
-                iTmpNumRPS = Int32.Parse(numeroNfse);
-            return iTmpNumRPS.ToString();
+                iTmpNumNfse = Int32.Parse(numeroNfse);
+            return iTmpNumNfse.ToString();
         }
 
         /// <summary>
