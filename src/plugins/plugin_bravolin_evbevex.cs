@@ -249,7 +249,7 @@ namespace plugins
                 }
                 else
                 {
-                    XmlNodeList listaMensagemRetorno = xmlStr.GetElementsByTagName("MensagemRetorno", "*");//recupera a tag da Mensagem de 
+                    XmlNodeList listaMensagemRetorno = xmlStr.GetElementsByTagName("MensagemRetorno", "*");//recupera a tag da Mensagem de Retorno
 
                     strFinal = "";
                     foreach (XmlNode nodeMsg in listaMensagemRetorno)
@@ -338,7 +338,7 @@ namespace plugins
                 }
                 else
                 {
-                    XmlNodeList listaMensagemRetorno = xmlStr.GetElementsByTagName("MensagemRetorno", "*");//recupera a tag da Mensagem de 
+                    XmlNodeList listaMensagemRetorno = xmlStr.GetElementsByTagName("MensagemRetorno", "*");//recupera a tag da Mensagem de Retorno
 
                     strFinal = "";
                     foreach (XmlNode nodeMsg in listaMensagemRetorno)
