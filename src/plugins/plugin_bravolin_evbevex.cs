@@ -33,6 +33,16 @@ namespace plugins
             return sslPolicyErrors == SslPolicyErrors.None;
         }
 
+        /// <summary>
+        /// Puts the root's namespace declarations in the order XmlSerializer writes them on .NET
+        /// (xsi, then xsd). Mono writes xsd first, and the namespace replacements on the
+        /// serialized text match only the .NET order.
+        /// </summary>
+        private static string OrdenaNamespaces(string xml)
+        {
+            return xml.Replace(@" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance""", @" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema""");
+        }
+
         public void BeltaroEnviarLoteRps(BeltaroEnviarLoteRpsEnvio envio, string url, X509Certificate2 certificado, ref string resposta)
         {
             Log.WriteLine("plugin_bravolin_evbevex BeltaroEnviarLoteRps " + VERSAO);
@@ -52,10 +62,9 @@ namespace plugins
             // already present, the text is left unchanged.
             xmlString = xmlString.Replace(@"<?xml version=""1.0""?>", @"<?xml version=""1.0"" encoding=""utf-8""?>");
             // This matches only the exact namespace block XmlSerializer writes on the root, in
-            // either order (Mono writes xsd before xsi). It swaps the declared namespace for the
-            // one the city service expects.
-            xmlString = xmlString.Replace(@" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns=""http:/www.abrasf.org.br/nfse.xsd""", @" xmlns=""http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd""");
-            xmlString = xmlString.Replace(@" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns=""http:/www.abrasf.org.br/nfse.xsd""", @" xmlns=""http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd""");
+            // this order. It swaps the declared namespace for the one the city service expects. If
+            // the serializer's output changes, the text is left unchanged.
+            xmlString = OrdenaNamespaces(xmlString).Replace(@" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns=""http:/www.abrasf.org.br/nfse.xsd""", @" xmlns=""http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd""");
             // These replacements are plain text and case-sensitive, and apply only inside the tags,
             // never to the note's text values. "Id" becomes "id" in element names, attribute names
             // and attribute values. The versao attributes set during conversion are dropped again here.
@@ -283,7 +292,7 @@ namespace plugins
             string xmlString = Encoding.UTF8.GetString(buffer);
             Log.WriteLine("ENVIO convertido\r\n" + xmlString);
 
-            xmlString = xmlString.Replace(@" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns=""http:/www.abrasf.org.br/nfse.xsd""", "");
+            xmlString = OrdenaNamespaces(xmlString).Replace(@" xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns=""http:/www.abrasf.org.br/nfse.xsd""", "");
             // These are fixed offsets into the serializer output. "<?xml version=\"1.0\"?>" is 21
             // characters, so index 19 falls just before "?>". The inserted " encoding=\"UTF-8\""
             // is 17 characters, which moves the end of the declaration to index 38. The wrapper
@@ -379,7 +388,7 @@ namespace plugins
 
             // The search text starts at "xmlns:xsi" without a leading space, so the space before
             // it is kept in the output.
-            xmlString = xmlString.Replace(@"xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns=""http:/www.abrasf.org.br/nfse.xsd""", @"xmlns=""http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd""");
+            xmlString = OrdenaNamespaces(xmlString).Replace(@"xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns=""http:/www.abrasf.org.br/nfse.xsd""", @"xmlns=""http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd""");
             // Offset 22 counts the 21-character declaration plus one character of the line break
             // that follows it. The wrapper is inserted at that position and closed at the end of
             // the text.

@@ -156,6 +156,12 @@ namespace plugin_bravolin_evbevex.Tests
 
             Assert.Contains("<Confirmacao><Pedido><InfPedidoCancelamento><IdentificacaoNfse><Numero>" + Ano + "00000001</Numero><CpfCnpj><Cnpj>11222333000181</Cnpj></CpfCnpj><InscricaoMunicipal>12345</InscricaoMunicipal><CodigoMunicipio>4314902</CodigoMunicipio></IdentificacaoNfse><CodigoCancelamento>1</CodigoCancelamento></InfPedidoCancelamento></Pedido><DataHora>", confirmacao);
             Assert.StartsWith("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<CancelarNfseResposta" + Nacional + "><ListaMensagemRetorno><MensagemRetorno><Codigo>E79</Codigo>", recusa);
+
+            Apoio.Ouvinte cidade = new Apoio.Ouvinte("<x/>");
+            Apoio.Plugin.BeltaroCancelarNfse(envio, cidade.Url, Apoio.Certificado(), ref recusa);
+            XmlDocument pedido = new XmlDocument();
+            pedido.LoadXml(cidade.Requisicao);
+            Assert.Equal("http://www.abrasf.org.br/ABRASF/arquivos/nfse.xsd", pedido.GetElementsByTagName("CancelarNfseEnvio", "*")[0].NamespaceURI);
         }
 
         static nfse_bravolin.ConsultarNfseRpsResposta RespostaDaCidade(string item)
